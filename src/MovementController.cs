@@ -18,7 +18,7 @@ public class MovementController : MonoBehaviour
     private float Maxspeed = 6.0f;
 
     [SerializeField]
-    private float acceleration = -1f;
+    private float acceleration = 1f;
 
     [SerializeField]
     private float deceleration = 0.07f;

@@ -59,6 +59,12 @@ public class GameManager : MonoBehaviour
 
         if (animatingBars)
         {
+            // Snaps to 1 because the Lerp only approaches 1.
+            if (interpolator > 0.999f)
+            {
+                interpolator = 1;
+                animatingBars = false;
+            }
             for (int i = 0; i < scores.Length; i++)
             {
                 // Moves a deltaTime fraction of the remaining gap toward 1, so bars ease out. This
@@ -71,13 +77,6 @@ public class GameManager : MonoBehaviour
                 // maxScore keeps bars flat and avoids dividing by zero.
                 tempScale.y = maxScore > 0 ? (240 * temp) / maxScore : 0f;
                 scoreBars[i].GetComponent<RectTransform>().sizeDelta = tempScale;
-                // Snaps to 1 because the Lerp only approaches 1.
-                if (interpolator > 0.999f)
-                {
-                    interpolator = 1;
-                    animatingBars = false;
-                }
-
             }
         }
     }

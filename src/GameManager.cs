@@ -59,6 +59,9 @@ public class GameManager : MonoBehaviour
 
         if (animatingBars)
         {
+            // Moves a deltaTime fraction of the remaining gap toward 1, so bars ease out. This
+            // runs once a frame, for every bar alike.
+            interpolator = Mathf.Lerp(interpolator, 1, Mathf.Min(Time.deltaTime, 0.9f));
             // Snaps to 1 because the Lerp only approaches 1.
             if (interpolator > 0.999f)
             {
@@ -67,9 +70,6 @@ public class GameManager : MonoBehaviour
             }
             for (int i = 0; i < scores.Length; i++)
             {
-                // Moves a deltaTime fraction of the remaining gap toward 1, so bars ease out. This
-                // runs once per bar within a frame.
-                interpolator = Mathf.Lerp(interpolator, 1, Mathf.Min(Time.deltaTime, 0.9f));
                 float temp = scores[i] * interpolator;
                 scoreText[i].GetComponent<TMP_Text>().text = ((int)temp).ToString();
                 Vector2 tempScale = scoreBars[i].GetComponent<RectTransform>().sizeDelta;

@@ -39,6 +39,7 @@ public class MovementController : MonoBehaviour
     private GameObject fireBubble;
 
     private Vector2 aimCont;
+    private Vector2 aimInput;
     public AnimationController controller;
     // Start is called before the first frame update
     void Start()
@@ -101,7 +102,7 @@ public class MovementController : MonoBehaviour
                 if (bubblePool.Count < bubbleLimit)
                 {
                      controller.ThrowAnim();
-                    if (aimCont.magnitude > 0.1)
+                    if (aimInput.magnitude > 0.1)
                     {
                         Vector2 playerPosition = transform.position;
                         Vector2 shootDirection = (aimCont - playerPosition).normalized;
@@ -138,6 +139,7 @@ public class MovementController : MonoBehaviour
             // Set the pointer's rotation
             aimPointer.transform.rotation = Quaternion.Euler(0f, 0f, angle - 90f);
             aimCont = playerPosition;
+            aimInput = aim;
         }
         
     }

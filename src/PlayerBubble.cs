@@ -119,11 +119,11 @@ public class PlayerBubble : MonoBehaviour
             {
                 float bubbleArea =Mathf.PI*transform.localScale.x * transform.localScale.x;
                 float gotArea = Mathf.PI*bubble.transform.localScale.x * bubble.transform.localScale.x;
-                float newRadious = Mathf.Sqrt(( bubbleArea - gotArea) / Mathf.PI);
+                float newRadious = Mathf.Sqrt(Mathf.Max(bubbleArea - gotArea, 0) / Mathf.PI);
 
                     // Set the scale of the bubble based on the reduced radius
                     bubbleTransform.localScale = new Vector3(newRadious, newRadious, newRadious);
-                   controlA.SetBubbleSize((int)(transform.localScale.x)); 
+                   controlA.SetBubbleSize(transform.localScale.x); 
             }
                    
         }

@@ -52,6 +52,7 @@ namespace UnityEngine
         public const float Rad2Deg = 180f / MathF.PI;
         public static float Abs(float f) => MathF.Abs(f);
         public static float Min(float a, float b) => MathF.Min(a, b);
+        public static float Max(float a, float b) => MathF.Max(a, b);
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Clamp(float value, float min, float max) => MathF.Max(min, MathF.Min(max, value));

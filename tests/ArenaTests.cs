@@ -125,6 +125,11 @@ public class ArenaTests
         Do("mouse 320 0", "shoot 1");
         var mouseShot = Fired().Single(b => b.spawnOrigin == Player(1)).GetComponent<Rigidbody2D>();
         Assert.Equal(new Vector2(-4, -8).normalized.x * 5, mouseShot.velocity.x, 2);
+        var big = new GameObject("Big");
+        big.transform.localScale = Vector3.one * 2;
+        Player(0).GetComponentInChildren<PlayerBubble>().ReduceSize(big);
+        Do("wait 0.02");
+        Assert.False(Player(0).GetComponentInChildren<PlayerBubble>().isAlive);
     }
 
     [Fact]
@@ -133,6 +138,7 @@ public class ArenaTests
         Game("pad", "pad");
         Do("shoot 0");
         Assert.Empty(Fired());
+        Assert.Equal(0, Player(0).GetComponent<PlayerInfo>().GetPoints());
         Do("aim 0 1 0", "shoot 0", "shoot 0", "shoot 0", "shoot 0", "shoot 0", "shoot 0");
         Assert.Equal(5, Fired().Length);
         Do("wait 2", "shoot 0");
@@ -247,9 +253,13 @@ public class ArenaTests
         Game("pad", "mouse");
         Do("wait 1");
         Assert.Equal(9, float.Parse(Text(GameObject.FindGameObjectWithTag("Score"))), 0);
-        Do("aim 0 1 0", "wait 0.1", "shoot 0", "wait 14");
-        Assert.Equal(new[] { "0", "3" }, Arena.game.scoreText.Take(2).Select(Text));
-        Assert.Equal(new[] { 0f, 240f }, Arena.game.scoreBars.Take(2).Select(b => b.GetComponent<RectTransform>().sizeDelta.y));
+        Do("aim 0 1 0", "wait 0.1", "shoot 0", "mouse 128 384", "shoot 1", "shoot 1", "wait 8.9");
+        float[] Bars() => Arena.game.scoreBars.Take(2).Select(b => b.GetComponent<RectTransform>().sizeDelta.y).ToArray();
+        Assert.InRange(Bars()[0], 1, 239);
+        Assert.Equal(Bars()[0], 2 * Bars()[1], 2);
+        Do("wait 8");
+        Assert.Equal(new[] { "6", "3" }, Arena.game.scoreText.Take(2).Select(Text));
+        Assert.Equal(new[] { 240f, 120f }, Bars());
         Assert.False(Arena.game.scoreColumns[2].activeSelf);
     }
 

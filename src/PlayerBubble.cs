@@ -86,18 +86,18 @@ public class PlayerBubble : MonoBehaviour
         
             float bubbleArea = Mathf.PI*transform.localScale.x * transform.localScale.x;
             float gotArea = Mathf.PI*collision.transform.localScale.x * collision.transform.localScale.x;
-            float newRadious = Mathf.Sqrt((bubbleArea + gotArea) / Mathf.PI);
+            float newRadius = Mathf.Sqrt((bubbleArea + gotArea) / Mathf.PI);
 
             // Set the scale of the bubble based on the increased radius
-            bubbleTransform.localScale = new Vector3(newRadious, newRadious, newRadious);
+            bubbleTransform.localScale = new Vector3(newRadius, newRadius, newRadius);
       
             collision.gameObject.SetActive(false);
         }
         if(collision.gameObject.layer == bubbleTransform.gameObject.layer)
         {
-            Vector2 A=collision.transform.position -transform.position;
-            A=A.normalized;         
-            GetComponentInParent<Rigidbody2D>().velocity+=-A*4*transform.localScale.x;
+            Vector2 direction=collision.transform.position -transform.position;
+            direction=direction.normalized;         
+            GetComponentInParent<Rigidbody2D>().velocity+=-direction*4*transform.localScale.x;
             
         } 
         controlA.SetBubbleSize(transform.localScale.x);       
@@ -119,10 +119,10 @@ public class PlayerBubble : MonoBehaviour
             {
                 float bubbleArea =Mathf.PI*transform.localScale.x * transform.localScale.x;
                 float gotArea = Mathf.PI*bubble.transform.localScale.x * bubble.transform.localScale.x;
-                float newRadious = Mathf.Sqrt(Mathf.Max(bubbleArea - gotArea, 0) / Mathf.PI);
+                float newRadius = Mathf.Sqrt(Mathf.Max(bubbleArea - gotArea, 0) / Mathf.PI);
 
                     // Set the scale of the bubble based on the reduced radius
-                    bubbleTransform.localScale = new Vector3(newRadious, newRadious, newRadious);
+                    bubbleTransform.localScale = new Vector3(newRadius, newRadius, newRadius);
                    controlA.SetBubbleSize(transform.localScale.x); 
             }
                    

@@ -70,13 +70,13 @@ public class GameManager : MonoBehaviour
             }
             for (int i = 0; i < scores.Length; i++)
             {
-                float temp = scores[i] * interpolator;
-                scoreText[i].GetComponent<TMP_Text>().text = ((int)temp).ToString();
-                Vector2 tempScale = scoreBars[i].GetComponent<RectTransform>().sizeDelta;
-                // The top score fills 240 units, so maxScore 50 and temp 25 give 120. A zero
+                float shownScore = scores[i] * interpolator;
+                scoreText[i].GetComponent<TMP_Text>().text = ((int)shownScore).ToString();
+                Vector2 barSize = scoreBars[i].GetComponent<RectTransform>().sizeDelta;
+                // The top score fills 240 units, so maxScore 50 and shownScore 25 give 120. A zero
                 // maxScore keeps bars flat and avoids dividing by zero.
-                tempScale.y = maxScore > 0 ? (240 * temp) / maxScore : 0f;
-                scoreBars[i].GetComponent<RectTransform>().sizeDelta = tempScale;
+                barSize.y = maxScore > 0 ? (240 * shownScore) / maxScore : 0f;
+                scoreBars[i].GetComponent<RectTransform>().sizeDelta = barSize;
             }
         }
     }

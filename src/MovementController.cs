@@ -130,15 +130,14 @@ public class MovementController : MonoBehaviour
     {
         if (active)
         {
-            Vector2 playerPosition = transform.position;
-            playerPosition = new Vector2(transform.position.x + aim.x * (transform.GetChild(0).localScale.x / 1.5f), transform.position.y + aim.y * (transform.GetChild(0).localScale.y / 1.5f));
-            aimPointer.transform.position = playerPosition;
-            Vector2 direction = playerPosition - (Vector2)transform.position;
+            Vector2 aimPosition = new Vector2(transform.position.x + aim.x * (transform.GetChild(0).localScale.x / 1.5f), transform.position.y + aim.y * (transform.GetChild(0).localScale.y / 1.5f));
+            aimPointer.transform.position = aimPosition;
+            Vector2 direction = aimPosition - (Vector2)transform.position;
             float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
 
             // Set the pointer's rotation
             aimPointer.transform.rotation = Quaternion.Euler(0f, 0f, angle - 90f);
-            aimCont = playerPosition;
+            aimCont = aimPosition;
             aimInput = aim;
         }
         
